@@ -20,10 +20,9 @@ namespace AutoEqDrop
 
         public ProcessorSox()
         {
-            // The installed check looks for ffmpeg's version banner, not for sox or AutoEQ.exe,
-            // which Process runs.
-            var result = Utility.RunCommand("ffmpeg");
-            _isInstalled = result.Any() && result[0].StartsWith("ffmpeg ver", System.StringComparison.InvariantCultureIgnoreCase);
+            // The installed check looks for sox's version banner, e.g. "sox:      SoX v14.4.2".
+            var result = Utility.RunCommand("sox --version");
+            _isInstalled = result.Any() && result[0].StartsWith("sox:", System.StringComparison.InvariantCultureIgnoreCase);
             SupportedExtensions = new[] { ".ogg", ".flac", ".aiff", ".aif" };
         }
 
