@@ -258,8 +258,7 @@ public class IniFile
     /// <returns></returns>
     public string ToString(object configurationObject = null, bool keepCustomData = false)
     {
-        // The invariant culture only affects formatting done by the writer itself; values already
-        // turned into strings by ConvertToString keep the current culture.
+        // Values are already turned into strings with the invariant culture by ConvertToString.
         using (var sw = new StringWriter(CultureInfo.InvariantCulture) { NewLine = "\n" })
         {
             WriteToStream(sw, configurationObject, keepCustomData);
@@ -386,9 +385,8 @@ public class IniFile
                 TypeConverter converter = TypeDescriptor.GetConverter(typeof(T));
                 if (converter != null)
                 {
-                    // ConvertFromString uses the current culture, unlike property reading, which
-                    // uses the invariant culture.
-                    return (T)converter.ConvertFromString(stringValue);
+                    // Parsed with the invariant culture, as values are written and properties read.
+                    return (T)converter.ConvertFromInvariantString(stringValue);
                 }
             }
         }
@@ -400,18 +398,22 @@ public class IniFile
         {
             return defaultValue;
         }
+        catch (FormatException)
+        {
+            return defaultValue;
+        }
 
         return defaultValue;
     }
 
     /// <summary>
-    /// Set/update settings that are then stored in memory. Unless a formatString is provided, any DateTime, float or double will be converted using the default current culture info.
+    /// Set/update settings that are then stored in memory. Values are converted using the invariant culture, so the file reads the same in every locale.
     /// </summary>
     /// <typeparam name="T">Only <see cref="System.String">string</see>,  <see cref="Int32">int</see>, <see cref="UInt32">uint</see>, <see cref="Int64">long</see>, <see cref="UInt64">ulong</see>,  <see cref="Single">float</see>,  <see cref="Double">double</see>,  <see cref="Boolean">bool</see>, <see cref="Enum">enum</see>, and  <see cref="DateTime">DateTime</see> types are supported.</typeparam>
     /// <param name="sectionName">The section name. Required.</param>
     /// <param name="keyName">The key name. Required.</param>
     /// <param name="value">The value to be converted using ToString(). Required.</param>
-    /// <param name="formatString">A custom format string, e.g. @"yyyy-MM-dd HH:mm:ss". Cannot be applied to booleans. If omitted, floating-point numbers are converted using <see cref="CultureInfo.CurrentCulture">current culture</see>.</param>
+    /// <param name="formatString">A custom format string, e.g. @"yyyy-MM-dd HH:mm:ss". Cannot be applied to booleans.</param>
     public void SetParameter<T>(string sectionName, string keyName, T value, string formatString = null)
     {
         var cleanSectionName = keyNameReplacePattern.Replace(sectionName, string.Empty);
@@ -465,11 +467,11 @@ public class IniFile
         foreach (var property in configurationObject.GetType().GetProperties().Where(p => p.GetCustomAttribute(typeof(Hidden)) == null))
         {
             // A string property has Length, but it is read-only, so it fails this filter and
-            // strings stay simple keys; any type with a read-write public property is treated as a
-            // sub-section.
+            // strings stay simple keys; any type with a read-write public property, other than a
+            // list, is treated as a sub-section.
             var subProperties = property.PropertyType.GetProperties().Where(p => p.CanRead && p.CanWrite && p.GetCustomAttribute(typeof(Hidden)) == null);
 
-            if (subProperties.Any())
+            if (subProperties.Any() && !typeof(IList).IsAssignableFrom(property.PropertyType))
             {
                 var parentObjectActualKeyName = keyNameReplacePattern.Replace(property.Name, string.Empty);
                 //Loop through only the outermost properties of this parent object.
@@ -519,8 +521,8 @@ public class IniFile
             
             var converter = TypeDescriptor.GetConverter(property.PropertyType);
             // A property without a matching stored key keeps its current value, which acts as its
-            // default.
-            if (converter != null && rawDataStructure.ContainsKey(actualSectionName) && rawDataStructure[actualSectionName].ContainsKey(actualKeyName))
+            // default; a read-only property is saved but never set.
+            if (converter != null && property.CanWrite && rawDataStructure.ContainsKey(actualSectionName) && rawDataStructure[actualSectionName].ContainsKey(actualKeyName))
             {
                 var valueReadFromFile = ConvertToString(rawDataStructure[actualSectionName][actualKeyName]);
                 ConvertFromString(property, configurationObject, converter, valueReadFromFile);
@@ -569,45 +571,50 @@ public class IniFile
 
             if (!string.IsNullOrEmpty(formatString))
             {
-                return dateTimeValue.ToString(formatString);
+                return dateTimeValue.ToString(formatString, CultureInfo.InvariantCulture);
             }
 
             // Dates without a time write only the date, and times with whole minutes drop the
             // seconds, e.g. 2000-01-02 03:04:00 becomes "2000-01-02 03:04".
             if (dateTimeValue.TimeOfDay.Ticks == 0)
             {
-                return dateTimeValue.ToString("yyyy-MM-dd");
+                return dateTimeValue.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
             }
             
             if(dateTimeValue.TimeOfDay.Seconds == 0 && dateTimeValue.TimeOfDay.Milliseconds == 0)
             {
-                return dateTimeValue.ToString("yyyy-MM-dd HH:mm");
+                return dateTimeValue.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
             }
 
-            return dateTimeValue.ToString("yyyy-MM-dd HH:mm:ss");
+            return dateTimeValue.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         if (value is float)
         {
             var floatValue = (float)value;
-            // Without a format string the current culture is used, so a comma decimal separator
-            // may be written, while reading parses with the invariant culture.
-            return string.IsNullOrEmpty(formatString) ? floatValue.ToString() : floatValue.ToString(formatString);
+            return string.IsNullOrEmpty(formatString) ? floatValue.ToString(CultureInfo.InvariantCulture) : floatValue.ToString(formatString, CultureInfo.InvariantCulture);
         }
 
         if (value is double)
         {
             var doubleValue = (double)value;
-            return string.IsNullOrEmpty(formatString) ? doubleValue.ToString() : doubleValue.ToString(formatString);
+            return string.IsNullOrEmpty(formatString) ? doubleValue.ToString(CultureInfo.InvariantCulture) : doubleValue.ToString(formatString, CultureInfo.InvariantCulture);
         }
 
         if (value is long)
         {
             var longValue = (long)value;
-            return string.IsNullOrEmpty(formatString) ? longValue.ToString() : longValue.ToString(formatString);
+            return string.IsNullOrEmpty(formatString) ? longValue.ToString(CultureInfo.InvariantCulture) : longValue.ToString(formatString, CultureInfo.InvariantCulture);
         }
 
-        return value.ToString();
+        if (value is IList)
+        {
+            // List items are written on one line, separated by commas, each as its type converter
+            // writes it.
+            return string.Join(", ", ((IList)value).Cast<object>().Select(item => TypeDescriptor.GetConverter(item).ConvertToInvariantString(item)));
+        }
+
+        return Convert.ToString(value, CultureInfo.InvariantCulture);
     }
 
     private void ConvertFromString(PropertyInfo property, object configurationObject, TypeConverter converter, string valueAsString)
@@ -622,6 +629,15 @@ public class IniFile
             {
                 property.SetValue(configurationObject, Enum.Parse(property.PropertyType, valueAsString, true));
             }
+            else if (typeof(IList).IsAssignableFrom(property.PropertyType))
+            {
+                // The comma-separated items are converted one by one into a new list or array.
+                var itemType = property.PropertyType.IsArray ? property.PropertyType.GetElementType() : property.PropertyType.GetGenericArguments()[0];
+                var items = valueAsString.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(item => TypeDescriptor.GetConverter(itemType).ConvertFromInvariantString(item.Trim())).ToArray();
+                var typedItems = Array.CreateInstance(itemType, items.Length);
+                Array.Copy(items, typedItems, items.Length);
+                property.SetValue(configurationObject, property.PropertyType.IsArray ? typedItems : Activator.CreateInstance(property.PropertyType, typedItems));
+            }
             else
             {
                 // Values are parsed with the invariant culture, e.g. "1.5" becomes 1.5 whatever
@@ -631,9 +647,7 @@ public class IniFile
         }
         catch (Exception)
         {
-            // Any conversion failure sets the property to null, which throws for value-type
-            // properties and is not caught here.
-            property.SetValue(configurationObject, null);
+            // A value that cannot be converted leaves the property at its current value.
         }
     }
 

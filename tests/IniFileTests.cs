@@ -1,3 +1,4 @@
+using System.Globalization;
 using Xunit;
 
 namespace AutoEqDrop.Tests
@@ -21,6 +22,9 @@ namespace AutoEqDrop.Tests
             [Hidden]
             public string Secret { get; set; }
             public Sub Sub { get; set; } = new Sub();
+            public double Gain { get; set; }
+            public List<string> Formats { get; set; } = new List<string>();
+            public string Summary => Text + "!";
         }
 
         private static string NewIniPath()
@@ -32,14 +36,24 @@ namespace AutoEqDrop.Tests
         public void TypedObjectRoundTripsThroughTheFile()
         {
             var path = NewIniPath();
-            var written = new Typed { Text = "a b", Flag = true, Level = Level.High, Number = 7, Secret = "s", Sub = { Name = "inner" } };
-            new IniFile(path) { NameOfRootSection = "MAIN" }.Write(written);
-
+            var written = new Typed { Text = "a b", Flag = true, Level = Level.High, Number = 7, Secret = "s", Sub = { Name = "inner" }, Gain = 1.5, Formats = { "mp3", "flac" } };
+            var culture = CultureInfo.CurrentCulture;
             var read = new Typed();
-            new IniFile(path) { NameOfRootSection = "MAIN" }.Read(read);
+            try
+            {
+                // A comma decimal separator must not reach the file.
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                new IniFile(path) { NameOfRootSection = "MAIN" }.Write(written);
+                new IniFile(path) { NameOfRootSection = "MAIN" }.Read(read);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
-            Assert.Equal("[MAIN]\nText = a b\nFlag = Yes\nLevel = High\nNumber = 0007\n\n[Sub]\nName = inner\n", File.ReadAllText(path));
-            Assert.Equal(("a b", true, Level.High, 7L, null, "inner"), (read.Text, read.Flag, read.Level, read.Number, read.Secret, read.Sub.Name));
+            Assert.Equal("[MAIN]\nText = a b\nFlag = Yes\nLevel = High\nNumber = 0007\nGain = 1.5\nFormats = mp3, flac\nSummary = a b!\n\n[Sub]\nName = inner\n", File.ReadAllText(path));
+            Assert.Equal(("a b", true, Level.High, 7L, null, "inner", 1.5), (read.Text, read.Flag, read.Level, read.Number, read.Secret, read.Sub.Name, read.Gain));
+            Assert.Equal(new[] { "mp3", "flac" }, read.Formats);
         }
 
         [Fact]
@@ -55,7 +69,7 @@ namespace AutoEqDrop.Tests
         public void KeyValueAccess()
         {
             var path = NewIniPath();
-            File.WriteAllText(path, "[Main]\n# Note = hidden\nEquation = b=c\nCount = 1\nCount = 2\nOutput-Format = flac\n");
+            File.WriteAllText(path, "[Main]\n# Note = hidden\nEquation = b=c\nCount = 1\nCount = 2\nOutput-Format = flac\nWhen = soon\n");
             var ini = new IniFile(path);
             ini.Read();
 
@@ -63,6 +77,7 @@ namespace AutoEqDrop.Tests
             Assert.Equal("b=c", ini.GetParameter("main", "Equation", "", true));
             Assert.Equal(2, ini.GetParameter("Main", "Count", 0, true));
             Assert.Equal("flac", ini.GetParameter("Main", "OutputFormat", "", true));
+            Assert.Equal(DateTime.MinValue, ini.GetParameter("Main", "When", DateTime.MinValue, true));
             Assert.Throws<InvalidOperationException>(() => ini.GetParameter("Other", "Count", 0, true));
             Assert.Throws<InvalidOperationException>(() => ini.GetParameter("Main", "Missing", 0, true));
 
