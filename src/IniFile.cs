@@ -633,7 +633,8 @@ public class IniFile
             {
                 // The comma-separated items are converted one by one into a new list or array.
                 var itemType = property.PropertyType.IsArray ? property.PropertyType.GetElementType() : property.PropertyType.GetGenericArguments()[0];
-                var items = valueAsString.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(item => TypeDescriptor.GetConverter(itemType).ConvertFromInvariantString(item.Trim())).ToArray();
+                var itemConverter = TypeDescriptor.GetConverter(itemType);
+                var items = valueAsString.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(item => itemConverter.ConvertFromInvariantString(item.Trim())).ToArray();
                 var typedItems = Array.CreateInstance(itemType, items.Length);
                 Array.Copy(items, typedItems, items.Length);
                 property.SetValue(configurationObject, property.PropertyType.IsArray ? typedItems : Activator.CreateInstance(property.PropertyType, typedItems));
