@@ -30,7 +30,7 @@ public class IniFile
     /// Any value starting with Y, T, J or 1 reads as true; everything else, including an empty
     /// string, reads as false.
     /// </summary>
-    private readonly Regex booleanMatchBooleanTrueValue;
+    private readonly Regex booleanTrueValuePattern;
     private string path;
 
     public string NameOfRootSection { get; set; }
@@ -56,29 +56,29 @@ public class IniFile
     /// </summary>
     public class ConfigurationObject
     {
-        private IniFile _configObj;
+        private IniFile _iniFile;
 
         public ConfigurationObject()
         {
-            _configObj = new IniFile() { NameOfRootSection = "MAIN" };
+            _iniFile = new IniFile() { NameOfRootSection = "MAIN" };
             // This runs before any derived constructor body, so values set there overwrite what
             // was just loaded from the file.
-            _configObj.Read(this);
+            _iniFile.Read(this);
         }
 
         public void Load()
         {
-            _configObj.Read(this);
+            _iniFile.Read(this);
         }
 
         public void Save()
         {
-            _configObj.Write(this);
+            _iniFile.Write(this);
         }
 
         public override string ToString()
         {
-            return _configObj.ToString(this);
+            return _iniFile.ToString(this);
         }
     }
 
@@ -93,7 +93,7 @@ public class IniFile
         }
 
         keyNameReplacePattern = new Regex("[^a-zA-Z0-9_]");
-        booleanMatchBooleanTrueValue = new Regex(@"^[YyTtJj1]");
+        booleanTrueValuePattern = new Regex(@"^[YyTtJj1]");
         rawDataStructure = new Dictionary<string, IDictionary<string, string>>(StringComparer.InvariantCultureIgnoreCase);
     }
 
@@ -127,8 +127,8 @@ public class IniFile
 
                 // Splitting into at most two parts keeps any '=' inside the value, e.g. "a=b=c"
                 // gives key "a" and value "b=c".
-                var line = rawLine.Split(new[] { '=' }, 2);
-                var key = line[0].Trim();
+                var chunks = rawLine.Split(new[] { '=' }, 2);
+                var key = chunks[0].Trim();
                 if (!string.IsNullOrEmpty(key) && key.Substring(0, 1) == "[")
                 {
                     // We are in a new section of the file.
@@ -138,12 +138,12 @@ public class IniFile
                 {
                     // Keys without a value or with an empty value are skipped entirely rather than
                     // stored as empty strings.
-                    if (line.Length > 1 && !string.IsNullOrEmpty(line[1]))
+                    if (chunks.Length > 1 && !string.IsNullOrEmpty(chunks[1]))
                     {
                         if (string.Compare(section, requestedSectionName, StringComparison.InvariantCultureIgnoreCase) == 0)
                         {
                             // We are in the correct section and the line has some content.
-                            data.Add(key, line[1].Trim());
+                            data.Add(key, chunks[1].Trim());
                         }
                     }
                 }
@@ -266,7 +266,7 @@ public class IniFile
         }
     }
 
-    private void WriteToStream(TextWriter sr, object configurationObject, bool keepCustomData)
+    private void WriteToStream(TextWriter sw, object configurationObject, bool keepCustomData)
     {
         // Move Properties to memory
         if (configurationObject != null)
@@ -288,17 +288,17 @@ public class IniFile
         var newline = string.Empty;
         foreach(var section in rawDataStructure)
         {
-            sr.WriteLine(newline + "[" + section.Key + "]");
+            sw.WriteLine(newline + "[" + section.Key + "]");
             // The first section header has no blank line before it, while each later one is
             // preceded by an empty line.
-            newline = sr.NewLine; //Prefix all remaining sections with a line break.
+            newline = sw.NewLine; //Prefix all remaining sections with a line break.
 
             foreach(var key in rawDataStructure[section.Key])
             {
                 // Key names are cleaned again when written, so a key stored under a different
                 // pattern is still written in the current one.
                 var cleanKeyName = keyNameReplacePattern.Replace(key.Key, string.Empty);
-                sr.WriteLine(cleanKeyName + " = " + ConvertToString(key.Value));
+                sw.WriteLine(cleanKeyName + " = " + ConvertToString(key.Value));
             }
         }
     }
@@ -372,7 +372,7 @@ public class IniFile
                 // count as true.
                 if (typeof(T) == typeof (bool) || typeof (T).BaseType == typeof (bool))
                 {
-                    return (T)(object)booleanMatchBooleanTrueValue.IsMatch(stringValue);
+                    return (T)(object)booleanTrueValuePattern.IsMatch(stringValue);
                 }
 
                 if (typeof (T) == typeof(Enum) || typeof (T).BaseType == typeof (Enum))
@@ -473,11 +473,11 @@ public class IniFile
 
             if (subProperties.Any() && !typeof(IList).IsAssignableFrom(property.PropertyType))
             {
-                var parentObjectActualKeyName = keyNameReplacePattern.Replace(property.Name, string.Empty);
+                var subSectionName = keyNameReplacePattern.Replace(property.Name, string.Empty);
                 //Loop through only the outermost properties of this parent object.
                 foreach (var subProperty in subProperties)
                 {
-                    var subPropertyKeyActualKeyName = keyNameReplacePattern.Replace(subProperty.Name, string.Empty);
+                    var subPropertyKeyName = keyNameReplacePattern.Replace(subProperty.Name, string.Empty);
                     // The sub-object must already exist, because reading sets values on it and
                     // never creates it.
                     var propertyObject = property.GetValue(configurationObject);
@@ -485,13 +485,13 @@ public class IniFile
                     {
                         throw new InvalidOperationException("Uninitialized properties cannot be populated with values. Please add \"" + property.Name + " { get; set; } = new " + property.Name + "();\" to the " + actualSectionName + " configuration class.");
                     }
-                    ParseProperty(propertyObject, subProperty, subPropertyKeyActualKeyName, parentObjectActualKeyName, isReading);
+                    ParseProperty(propertyObject, subProperty, subPropertyKeyName, subSectionName, isReading);
                 }
             }
             else
             {
-                var simpleActualKeyName = keyNameReplacePattern.Replace(property.Name, string.Empty);
-                ParseProperty(configurationObject, property, simpleActualKeyName, actualSectionName, isReading);
+                var simpleKeyName = keyNameReplacePattern.Replace(property.Name, string.Empty);
+                ParseProperty(configurationObject, property, simpleKeyName, actualSectionName, isReading);
             }
         }
     }
@@ -623,7 +623,7 @@ public class IniFile
         {
             if (property.PropertyType == typeof(bool)) // Return true for any value beginning with Y, T, J, or 1; defaults to false.
             {
-                property.SetValue(configurationObject, booleanMatchBooleanTrueValue.IsMatch(valueAsString));
+                property.SetValue(configurationObject, booleanTrueValuePattern.IsMatch(valueAsString));
             }
             else if (property.PropertyType == typeof(Enum) || property.PropertyType.BaseType == typeof(Enum)) 
             {
@@ -654,25 +654,25 @@ public class IniFile
 
     private static string GetDefaultPath()
     {
-        string tempPath = null;
+        string defaultPath = null;
         // The file name follows the entry assembly, e.g. "Tool.exe" gives "Tool.ini".
-        string tempFilename = Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly()?.Location) + ".ini";
+        string iniFilename = Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly()?.Location) + ".ini";
         var pathsToSearch = new List<string>();
 
         // Search in the program directory.
-        pathsToSearch.Add(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly()?.Location), tempFilename));
+        pathsToSearch.Add(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly()?.Location), iniFilename));
 
         // Search in the roaming Application Data folder of the current user.
-        pathsToSearch.Add(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), tempFilename));
+        pathsToSearch.Add(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), iniFilename));
 
         // Search in the local Application Data folder of the current user.
-        pathsToSearch.Add(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), tempFilename));
+        pathsToSearch.Add(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), iniFilename));
 
         // Search in the Application Data folder shared by all users.
-        pathsToSearch.Add(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), tempFilename));
+        pathsToSearch.Add(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), iniFilename));
 
         // Search in the temp folder.
-        pathsToSearch.Add(Path.Combine(Path.GetTempPath(), tempFilename));
+        pathsToSearch.Add(Path.Combine(Path.GetTempPath(), iniFilename));
 
         // Look for an existing instance.
         foreach (var path in pathsToSearch)
@@ -681,13 +681,13 @@ public class IniFile
             // priority over one in the user's folders.
             if (File.Exists(path))
             {
-                tempPath = path;
+                defaultPath = path;
                 break;
             }
         }
 
         // Ok, not found. Let's use the first writable path by creating an empty file.
-        if (string.IsNullOrEmpty(tempPath))
+        if (string.IsNullOrEmpty(defaultPath))
         {
             // Note: Keep this on a separate foreach loop to try identifying the existing instance first.
             foreach (var path in pathsToSearch)
@@ -698,7 +698,7 @@ public class IniFile
                     // without leaving a file behind.
                     File.Create(path).Close();
                     File.Delete(path);
-                    tempPath = path;
+                    defaultPath = path;
                     break;
                 }
                 catch (Exception)
@@ -709,7 +709,7 @@ public class IniFile
         }
 
         // Null when no folder could be written to, which makes Write throw.
-        return tempPath;
+        return defaultPath;
     }
 
 }
