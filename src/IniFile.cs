@@ -319,7 +319,7 @@ public class IniFile
         {
             foreach (var key in rawDataStructure[sectionName])
             {
-                returnValue.Add(key.Key, (T)GetParameter<T>(sectionName, key.Key, default(T), true));
+                returnValue.Add(key.Key, GetParameter<T>(sectionName, key.Key, default(T), true));
             }
         }
         return returnValue;
@@ -359,7 +359,7 @@ public class IniFile
  
         if (failIfMissing && !rawDataStructure[cleanSectionName].ContainsKey(cleanKeyName))
         {
-            throw new InvalidOperationException("Missing " + (typeof(T).Name).ToLowerInvariant() + " value \"" + cleanKeyName + "\" in section [" + cleanSectionName + "] of configuration file \"" + IniFilePath + "\".");
+            throw new InvalidOperationException("Missing " + typeof(T).Name.ToLowerInvariant() + " value \"" + cleanKeyName + "\" in section [" + cleanSectionName + "] of configuration file \"" + IniFilePath + "\".");
         }
 
         try
@@ -557,18 +557,15 @@ public class IniFile
             return null;
         }
 
-        if (value is bool)
+        if (value is bool boolValue)
         {
-            var boolValue = (bool)value;
             // Booleans are written as "Yes"/"No", which the reader's Y/T/J/1 prefix rule turns
             // back into true and false.
             return boolValue ? "Yes" : "No";
         }
 
-        if (value is DateTime)
+        if (value is DateTime dateTimeValue)
         {
-            var dateTimeValue = (DateTime)value;
-
             if (!string.IsNullOrEmpty(formatString))
             {
                 return dateTimeValue.ToString(formatString, CultureInfo.InvariantCulture);
@@ -589,29 +586,26 @@ public class IniFile
             return dateTimeValue.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
-        if (value is float)
+        if (value is float floatValue)
         {
-            var floatValue = (float)value;
             return string.IsNullOrEmpty(formatString) ? floatValue.ToString(CultureInfo.InvariantCulture) : floatValue.ToString(formatString, CultureInfo.InvariantCulture);
         }
 
-        if (value is double)
+        if (value is double doubleValue)
         {
-            var doubleValue = (double)value;
             return string.IsNullOrEmpty(formatString) ? doubleValue.ToString(CultureInfo.InvariantCulture) : doubleValue.ToString(formatString, CultureInfo.InvariantCulture);
         }
 
-        if (value is long)
+        if (value is long longValue)
         {
-            var longValue = (long)value;
             return string.IsNullOrEmpty(formatString) ? longValue.ToString(CultureInfo.InvariantCulture) : longValue.ToString(formatString, CultureInfo.InvariantCulture);
         }
 
-        if (value is IList)
+        if (value is IList list)
         {
             // List items are written on one line, separated by commas, each as its type converter
             // writes it.
-            return string.Join(", ", ((IList)value).Cast<object>().Select(item => TypeDescriptor.GetConverter(item).ConvertToInvariantString(item)));
+            return string.Join(", ", list.Cast<object>().Select(item => TypeDescriptor.GetConverter(item).ConvertToInvariantString(item)));
         }
 
         return Convert.ToString(value, CultureInfo.InvariantCulture);
