@@ -32,7 +32,7 @@ namespace AutoEqDrop
 
                 // Reading stdout to its end before WaitForExit keeps a full output buffer from
                 // blocking the process.
-                var output = (process.StandardOutput.ReadToEnd()).Replace("\r", "");
+                var output = process.StandardOutput.ReadToEnd().Replace("\r", "");
                 process.WaitForExit();
                 // Some tools print their version banner to stderr, so it is used when stdout is
                 // blank.
@@ -41,8 +41,7 @@ namespace AutoEqDrop
                     output = errorReader.Result.Replace("\r", "");
                 }
 
-
-                return output.Replace("\r", "").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                return output.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             }
         }
 
