@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Takes a name but stores nothing, so no shown code can read it back.
+/// Takes a name for the .ini file but stores nothing, so IniFile keeps using the property's own name.
 /// </summary>
 [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property)]
 public class NameInIniFile : Attribute
